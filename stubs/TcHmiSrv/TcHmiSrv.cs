@@ -43,7 +43,7 @@ namespace TcHmiSrv
             }
         }
 
-        public Value this[string key] => _node[key] == null ? null : new Value(_node[key]);
+        public Value this[string key] => _node[key] is JsonNode node ? new Value(node) : null;
 
         public int Size => ((JsonObject)_node).Count;
 
